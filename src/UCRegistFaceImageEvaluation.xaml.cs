@@ -275,7 +275,7 @@ namespace PersonRegist
                     CommonUtil.Log("Ctrl_FMPanel", CommonUtil.Level.Debug,
                         "UCRegistFaceImageEvaluation.PointDetect() "
                         + "LeftEyePos = (" + Point[0] + ", " + Point[1] + "), RightEyePos = (" + Point[2] + ", " + Point[3] + "), "
-                        + "left = (" + dLeftX + ", " + dLeftY + "), right = (" + dRightX + dRightY + ")");
+                        + "left = (" + dLeftX + ", " + dLeftY + "), right = (" + dRightX + ", " + dRightY + ")");
 
                     double x2 = Math.Pow((Point[0] - Point[2]), 2);
                     double y2 = Math.Pow((Point[1] - Point[3]), 2);
