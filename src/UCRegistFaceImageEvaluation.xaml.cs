@@ -115,14 +115,15 @@ namespace PersonRegist
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                     if (uri != "")
                     {
-                        WebClient wc = new WebClient();
-                        Stream stream = wc.OpenRead(uri);
-                        m_Bmp = new System.Drawing.Bitmap(stream);
+                        // GDI+ bitmaps built from a stream need that stream for as long as they
+                        // are in use, so m_Bmp is a copy that stays valid after the stream closes.
+                        using (WebClient wc = new WebClient())
+                        using (Stream stream = wc.OpenRead(uri))
+                        using (System.Drawing.Bitmap loaded = new System.Drawing.Bitmap(stream))
+                        {
+                            m_Bmp = new System.Drawing.Bitmap(loaded);
+                        }
                         previewImage.Source = ToBitmapSource(m_Bmp);
-                        // The stream is closed only after ToBitmapSource has read m_Bmp. GDI+
-                        // bitmaps built from a stream need that stream for as long as they are in
-                        // use.
-                        stream.Close();
                     }
                     else
                     {
