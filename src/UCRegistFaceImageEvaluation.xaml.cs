@@ -87,9 +87,8 @@ namespace PersonRegist
         /// <returns></returns>
         public bool initializeWindow()
         {
-            // bRet is never set to true, so this method always returns false. Failures reach the
-            // caller as a FaceMatchingException instead.
-            bool bRet = false;
+            // This method always returns false. Failures reach the caller as a
+            // FaceMatchingException instead.
             if (bEyeMove)
             {
                 this.leftBehavior = new MouseDragElementBehavior();
@@ -143,7 +142,7 @@ namespace PersonRegist
                     throw new FaceMatchingException(ex);
                 }
             }
-            return bRet;
+            return false;
         }
         /// <summary>
         /// ウインドウロード中のイベント
@@ -204,7 +203,7 @@ namespace PersonRegist
             System.Drawing.Imaging.ColorPalette palet = GlayImg.Palette;
             for (int i = 0; i < 256; i++)
             {
-                palet.Entries[i] = System.Drawing.Color.FromArgb((int)255, i, i, i);
+                palet.Entries[i] = System.Drawing.Color.FromArgb(255, i, i, i);
             }
             GlayImg.Palette = palet;
             System.Drawing.Imaging.BitmapData bmpData = GlayImg.LockBits(
@@ -330,18 +329,15 @@ namespace PersonRegist
         /// <returns>BitmapSource</returns>
         private System.Windows.Media.Imaging.BitmapSource ToBitmapSource(System.Drawing.Bitmap source)
         {
-            System.Windows.Media.Imaging.BitmapSource bitSrc = null;
-
             var hBitmap = source.GetHbitmap();
 
             try
             {
-                bitSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     hBitmap,
                     IntPtr.Zero,
                     Int32Rect.Empty,
                     System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                return bitSrc;
             }
             catch (Exception ex)
             {
@@ -477,9 +473,7 @@ namespace PersonRegist
                 double posX;
                 double posY;
 
-                Thickness ckupThickness = imageCanvas.Margin;
-
-                offsetX = ckupThickness.Left;
+                offsetX = imageCanvas.Margin.Left;
                 // Behavior X and Y are measured relative to the window content, not the canvas.
                 // The header row height and the canvas margin are subtracted to get canvas
                 // coordinates. This depends on grRow1 having a fixed pixel height.
