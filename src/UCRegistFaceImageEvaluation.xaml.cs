@@ -239,7 +239,7 @@ namespace PersonRegist
             // that the GC will not move.
             IntPtr ptrImg = System.Runtime.InteropServices.Marshal.AllocHGlobal(iImgSize);
             System.Runtime.InteropServices.Marshal.Copy(bmpBytes, 0, ptrImg, bmpBytes.Length);
-            IntPtr ptrPoint = System.Runtime.InteropServices.Marshal.AllocHGlobal(30 * sizeof(int));
+            IntPtr ptrPoint = System.Runtime.InteropServices.Marshal.AllocHGlobal(Point.Length * sizeof(int));
 
             try
             {
@@ -254,7 +254,7 @@ namespace PersonRegist
                 // false), and any other value means no face was found (a message is shown).
                 if (iRet == 0)
                 {
-                    System.Runtime.InteropServices.Marshal.Copy(ptrPoint, Point, 0, 30);
+                    System.Runtime.InteropServices.Marshal.Copy(ptrPoint, Point, 0, Point.Length);
                     this.eye.leftX = Point[0];
                     this.eye.leftY = Point[1];
                     this.eye.rightX = Point[2];
