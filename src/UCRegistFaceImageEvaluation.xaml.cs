@@ -284,13 +284,13 @@ namespace PersonRegist
                     double dDist = Math.Sqrt(x2 + y2);
                     // EyesDistance is in source-image pixels. For example, with a value of 60,
                     // eyes at (100,120) and (150,120) are 50 apart, so the warning is shown.
-                    int dEyeDist = CommonUtil.GetAsInt("EyesDistance");
+                    int iEyeDist = CommonUtil.GetAsInt("EyesDistance");
 
                     CommonUtil.Log("Ctrl_FMPanel", CommonUtil.Level.Debug,
                            "UCRegistFaceImageEvaluation.PointDetect() "
-                        + "EyesDistance = " + dEyeDist + ", "
+                        + "EyesDistance = " + iEyeDist + ", "
                         + "DetectDistance = " + dDist);
-                    if (dDist < dEyeDist)
+                    if (dDist < iEyeDist)
                     {
                         textBlock3.Text = Properties.Resources.STR_EVALUATION_MESSAGE1;
                     }
