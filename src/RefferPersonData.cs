@@ -146,7 +146,7 @@ namespace PersonRegist
         /// Fills every field from the arguments; category_num is a number as text, and category
         /// receives the name looked up from it.
         /// </summary>
-        public RefferPersonData(string user_id, BitmapImage faceImage, string faceImageUri, string registTime, DateTime registDateTime, string name, string age, string _age, string gender, string _gender, string rMarks, string category_num, string sensitivity)
+        public RefferPersonData(string user_id, BitmapImage faceImage, string faceImageUri, string registTime, DateTime registDateTime, string name, string age, string _age, string gender, string _gender, string remarks, string category_num, string sensitivity)
         {
             this.user_id = user_id;
             this.faceImage = faceImage;
@@ -158,8 +158,7 @@ namespace PersonRegist
             this._age = _age;
             this.gender = gender;
             this._gender = _gender;
-            // rMarks goes into remarks unchanged.
-            this.remarks = rMarks;
+            this.remarks = remarks;
 
             // Stored as given; this constructor does not scale or check the value.
             this.sensitivity = sensitivity;
@@ -171,10 +170,9 @@ namespace PersonRegist
             // Stays empty when no CategoryList key matches, so category is never null after this
             // constructor.
             category = "";    // 初期化
-            SortedList<int, string> li = CommonUtil.CategoryList;
             // Linear scan of the sorted list; the first matching key wins and the loop stops
             // there.
-            foreach ( KeyValuePair<int, string> item in li)
+            foreach ( KeyValuePair<int, string> item in CommonUtil.CategoryList)
             {
                 if ( item.Key == num)
                 {
